@@ -34,3 +34,16 @@ public sealed class BepInPlugin(string GUID, string Name, string Version) : Attr
   public string Name { get; } = Name;
   public string Version { get; } = Version;
 }
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public sealed class BepInDependency(string DependencyGUID, BepInDependency.DependencyFlags Flags) : Attribute
+{
+  public enum DependencyFlags
+  {
+    HardDependency = 1,
+    SoftDependency = 2,
+  }
+
+  public string DependencyGUID { get; } = DependencyGUID;
+  public DependencyFlags Flags { get; } = Flags;
+}

@@ -1,5 +1,4 @@
 using System;
-using DamageShare;
 using Xunit;
 
 namespace DamageShare.Tests;
