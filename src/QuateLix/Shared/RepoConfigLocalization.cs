@@ -38,7 +38,7 @@ internal sealed class RepoConfigLocalization
   private readonly ConditionalWeakTable<Component, Translation[]> _choices = new();
   private bool _failed;
 
-  private RepoConfigLocalization(BepInEx.BaseUnityPlugin plugin, Catalog catalog, Assembly repoConfig, Assembly menuLib, Func<string?> localeCode)
+  private RepoConfigLocalization(BaseUnityPlugin plugin, Catalog catalog, Assembly repoConfig, Assembly menuLib, Func<string?> localeCode)
   {
     _config = plugin.Config;
     _log = BepInEx.Logging.Logger.CreateLogSource(plugin.Info.Metadata.Name + " REPOConfig");
@@ -73,7 +73,7 @@ internal sealed class RepoConfigLocalization
     _updateSliderText = Method(_sliderType, "UpdateBarText");
   }
 
-  internal static void Start(BepInEx.BaseUnityPlugin plugin)
+  internal static void Start(BaseUnityPlugin plugin)
   {
     if (!Chainloader.PluginInfos.TryGetValue(RepoConfigGuid, out var repoInfo) || !Chainloader.PluginInfos.TryGetValue(MenuLibGuid, out var menuInfo))
       return;
